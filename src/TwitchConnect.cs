@@ -28,8 +28,8 @@ public class TwitchConnect : MonoBehaviour
     private TcpClient Twitch;
     private StreamReader Reader;
     private StreamWriter Writer;
-    const string URL = "irc.chat.twitch.tv";
-    const int PORT = 6667;
+    public string URL = "irc.chat.twitch.tv";
+    public int PORT = 6667;
     private float PingCounter;
 
     //Conexão ao chat do usuario na Twitch
