@@ -109,6 +109,7 @@ public class ChatKillerVote : MonoBehaviour
                
                 getChatterName = reader.GetString(1);
             }
+            reader.Close();
             // A chatter already in user_voted is only logged, never counted a second time.
             if(getChatterName != "")
             {
@@ -140,6 +141,7 @@ public class ChatKillerVote : MonoBehaviour
             value = reader.GetInt32(2);
 
         }
+        reader.Close();
         // Read-then-write increment, e.g. a stored 4 becomes 5.
         value = value + 1;
 
@@ -170,6 +172,7 @@ public class ChatKillerVote : MonoBehaviour
             id1 = reader.GetInt32(0);
             votes1 = reader.GetInt32(2);
         }
+        reader.Close();
 
         string sqlQueryTop2 = "SELECT id, killer, votes FROM killers_votes ORDER BY votes DESC LIMIT 1 OFFSET 1;";
         command.CommandText = sqlQueryTop2;
@@ -181,6 +184,7 @@ public class ChatKillerVote : MonoBehaviour
             id2 = reader.GetInt32(0);
             votes2 = reader.GetInt32(2);
         }
+        reader.Close();
 
         string sqlQueryTop3 = "SELECT id, killer, votes FROM killers_votes ORDER BY votes DESC LIMIT 1 OFFSET 2;";
         command.CommandText = sqlQueryTop3;
@@ -192,6 +196,7 @@ public class ChatKillerVote : MonoBehaviour
             id3 = reader.GetInt32(0);
             votes3 = reader.GetInt32(2);
         }
+        reader.Close();
 
         // A place with zero votes, or with no row at all, is hidden instead of showing a
         // character.

@@ -39,6 +39,8 @@ public class TwitchConnect : MonoBehaviour
         // Nothing is attempted unless all three fields are filled.
         if (oAuthField.text != "" && botLoginField.text != "" && channelField.text != "")
         {
+            // The previous connection, if any, is closed before a new one is opened.
+            Twitch?.Close();
             Twitch = new TcpClient(URL, PORT);
             Reader = new StreamReader(Twitch.GetStream());
             Writer = new StreamWriter(Twitch.GetStream());
@@ -98,6 +100,12 @@ public class TwitchConnect : MonoBehaviour
                 // Reads only one line per frame, so a burst of messages is drained over several
                 // frames.
                 string message = Reader.ReadLine();
+                // The server's keep-alive ping must be answered, or it drops the connection.
+                if (message.StartsWith("PING"))
+                {
+                    Writer.WriteLine("PONG" + message.Substring(4));
+                    Writer.Flush();
+                }
                 if (message.Contains("PRIVMSG"))
                 {
                     // The sender is the text between the leading ':' and the first '!'; the

@@ -79,9 +79,10 @@ public class ChatTests : InWorkingFolder
     }
 
     [Fact]
-    public void APingGoesOutOnceMoreThanSixtySecondsHavePassed()
+    public void APingGoesOutOnceMoreThanSixtySecondsHavePassedAndTheServersPingIsAnswered()
     {
         using var chat = LogIn();
+        chat.ReceiveTimeout = 5000;
         var reader = new StreamReader(chat.GetStream());
         for (int line = 0; line < 3; line++) reader.ReadLine();
 
@@ -93,6 +94,15 @@ public class ChatTests : InWorkingFolder
         Time.deltaTime = 1;
         scene.Send("Update");
         Assert.Equal("PING irc.chat.twitch.tv", reader.ReadLine());
+
+        Time.deltaTime = 0;
+        new StreamWriter(chat.GetStream()) { AutoFlush = true }.WriteLine("PING :tmi.twitch.tv");
+        for (int frame = 0; frame < 500 && chat.Available == 0; frame++)
+        {
+            Thread.Sleep(10);
+            scene.Send("Update");
+        }
+        Assert.Equal("PONG :tmi.twitch.tv", reader.ReadLine());
     }
 
     public override void Dispose()
