@@ -30,6 +30,16 @@ public class ChatTests : InWorkingFolder
         return server.AcceptTcpClient();
     }
 
+    /// <summary>Runs frames until the condition holds, for five seconds at most.</summary>
+    void UpdateUntil(Func<bool> done)
+    {
+        for (int frame = 0; frame < 500 && !done(); frame++)
+        {
+            Thread.Sleep(10);
+            scene.Send("Update");
+        }
+    }
+
     [Fact]
     public void ConnectSendsTheLoginAndSavesTheFieldsForTheNextLaunch()
     {
@@ -63,11 +73,7 @@ public class ChatTests : InWorkingFolder
         scene.vote.CanVote();
         using var chat = LogIn();
         new StreamWriter(chat.GetStream()) { AutoFlush = true }.WriteLine(":alice!alice@alice.tmi.twitch.tv PRIVMSG #mychannel :7");
-        for (int frame = 0; frame < 500 && scene.loginPanel.activeSelf; frame++)
-        {
-            Thread.Sleep(10);
-            scene.Send("Update");
-        }
+        UpdateUntil(() => !scene.loginPanel.activeSelf);
 
         string screen = scene.Screen();
         Assert.Contains("Connection info: Connected!", screen);
@@ -97,11 +103,7 @@ public class ChatTests : InWorkingFolder
 
         Time.deltaTime = 0;
         new StreamWriter(chat.GetStream()) { AutoFlush = true }.WriteLine("PING :tmi.twitch.tv");
-        for (int frame = 0; frame < 500 && chat.Available == 0; frame++)
-        {
-            Thread.Sleep(10);
-            scene.Send("Update");
-        }
+        UpdateUntil(() => chat.Available > 0);
         Assert.Equal("PONG :tmi.twitch.tv", reader.ReadLine());
     }
 
