@@ -95,7 +95,7 @@ public class TwitchConnect : MonoBehaviour
             if (Twitch.Available > 0)
             {
                 Debug.Log("DBDVK está conectado: " + Twitch.Connected);
-                connectionInfo.GetComponent<Text>().text = "Connected!";
+                connectionInfo.text = "Connected!";
 
                 // Reads only one line per frame, so a burst of messages is drained over several
                 // frames.

@@ -48,8 +48,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
 
-        public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
-
         // No hierarchy here: the object itself is where Unity looks first.
         public T GetComponentInChildren<T>() where T : Component => gameObject.GetComponent<T>();
     }
