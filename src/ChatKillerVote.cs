@@ -96,10 +96,9 @@ public class ChatKillerVote : MonoBehaviour
                 return;
             }
 
-            string chatterName = pChatter;
             string sqlQuery = "SELECT id, name FROM user_voted WHERE name = @name;";
             command.CommandText = sqlQuery;
-            SetNameParameter(chatterName);
+            SetNameParameter(pChatter);
             reader = command.ExecuteReader();
             // Stays empty when no row matches, which is how a chatter with no earlier vote is
             // recognised.
@@ -123,13 +122,11 @@ public class ChatKillerVote : MonoBehaviour
     }
 
     //registra o voto, adiciona o nome na tabela do user_voted e atualiza o top 3
-    private void UserCanVote(string pChatter, int number)
+    private void UserCanVote(string pChatter, int id)
     {
         // The chat number is used directly as the killers_votes id; a number with no matching row
         // leaves value at 0, so the update touches nothing but the chatter is still recorded as
         // having voted.
-        int id = number;
-
         string sqlQuery = "SELECT id, killer, votes FROM killers_votes WHERE id = " + id + ";";
         command.CommandText = sqlQuery;
         reader = command.ExecuteReader();
